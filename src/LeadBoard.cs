@@ -86,8 +86,8 @@ public class LeadBoard : MonoBehaviour
     {
         if(result)
         {
-            // All five requests run at the same time and can finish in any order. Any shared UI
-            // they write, such as avatarTop, ends with the value from whichever finishes last.
+            // All five requests run at the same time and can finish in any order. Only tier A
+            // writes the top-1 banner, avatarTop.
             StartCoroutine(GetMyScore());
             StartCoroutine(GetScoreD());
             StartCoroutine(GetScoreC());
@@ -207,8 +207,7 @@ public class LeadBoard : MonoBehaviour
                 tranIndex.GetChild(0).GetComponent<Text>().text = myId.ToString();
 
                 tranName.GetComponent<Text>().text = dataFinal[1];
-                // Every tier writes its first entry to avatarTop, so the banner shows the first
-                // row of whichever tier finished last.
+                // Only tier A, the top scores, writes its first entry to the banner avatarTop.
                 if(i == 0) avatarTop.GetComponent<GetInforTop1>().nameTop.text = dataFinal[1];
 
                 tranScore.GetComponent<Text>().text = dataFinal[2];
@@ -322,7 +321,6 @@ public class LeadBoard : MonoBehaviour
                 tranIndex.GetChild(0).GetComponent<Text>().text = myId.ToString();
 
                 tranName.GetComponent<Text>().text = dataFinal[1];
-                if (i == 0) avatarTop.GetComponent<GetInforTop1>().nameTop.text = dataFinal[1];
 
                 tranScore.GetComponent<Text>().text = dataFinal[2];
                 tranBadge.GetComponent<Image>().sprite = Modules.GetBadgeForLevel(int.Parse(dataFinal[2]));
@@ -335,7 +333,6 @@ public class LeadBoard : MonoBehaviour
                 if (indexAvatar > 0)
                 {
                     tranContainIndex.GetChild(0).GetChild(0).GetComponent<Image>().sprite = gm.listAvatarChoose[indexAvatar - 1];
-                    if (i == 0) avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = gm.listAvatarChoose[indexAvatar - 1];
                 }
                 else
                 {
@@ -427,7 +424,6 @@ public class LeadBoard : MonoBehaviour
                 tranIndex.GetChild(0).GetComponent<Text>().text = myId.ToString();
 
                 tranName.GetComponent<Text>().text = dataFinal[1];
-                if (i == 0) avatarTop.GetComponent<GetInforTop1>().nameTop.text = dataFinal[1];
 
                 tranScore.GetComponent<Text>().text = dataFinal[2];
                 tranBadge.GetComponent<Image>().sprite = Modules.GetBadgeForLevel(int.Parse(dataFinal[2]));
@@ -440,7 +436,6 @@ public class LeadBoard : MonoBehaviour
                 if (indexAvatar > 0)
                 {
                     tranContainIndex.GetChild(0).GetChild(0).GetComponent<Image>().sprite = gm.listAvatarChoose[indexAvatar - 1];
-                    if (i == 0) avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = gm.listAvatarChoose[indexAvatar - 1];
                 }
                 else
                 {
@@ -457,8 +452,8 @@ public class LeadBoard : MonoBehaviour
 
     /// <summary>
     /// Tier D asks for scores between 0 and 100. It is the only tier that controls the loading
-    /// circle and the list parent, so the whole list appears or stays hidden based on this tier's
-    /// reply alone.
+    /// circle and the list parent: once its reply is in, whatever it held, the spinner hides and
+    /// the list shows.
     /// </summary>
     IEnumerator GetScoreD()
     {
@@ -481,7 +476,7 @@ public class LeadBoard : MonoBehaviour
         if (_resuilt.text.ToString() != "null" && _resuilt.text.ToString() != "")
         {
             listAvatarPlayerD = new List<Texture2D>();
-            // The list is revealed as soon as tier D has data, even if other tiers are still
+            // The list is revealed as soon as tier D's reply is in, even if other tiers are still
             // loading.
             listScoreParent.SetActive(true);
             string[] dataLine = _resuilt.text.TrimEnd('\n').Split('\n');
@@ -535,7 +530,6 @@ public class LeadBoard : MonoBehaviour
                 tranIndex.GetChild(0).GetComponent<Text>().text = myId.ToString();
 
                 tranName.GetComponent<Text>().text = dataFinal[1];
-                if(i == 0) avatarTop.GetComponent<GetInforTop1>().nameTop.text = dataFinal[1];
 
                 tranScore.GetComponent<Text>().text = dataFinal[2];
                 tranBadge.GetComponent<Image>().sprite = Modules.GetBadgeForLevel(int.Parse(dataFinal[2]));
@@ -548,7 +542,6 @@ public class LeadBoard : MonoBehaviour
                 if (indexAvatar > 0)
                 {
                     tranContainIndex.GetChild(0).GetChild(0).GetComponent<Image>().sprite = gm.listAvatarChoose[indexAvatar - 1];
-                    if (i == 0) avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = gm.listAvatarChoose[indexAvatar - 1];
                 }
                 else
                 {
@@ -560,10 +553,10 @@ public class LeadBoard : MonoBehaviour
         }
         else
         {
-            // With no tier D data, the spinner keeps running and the list stays hidden, even if
-            // the other tiers filled their rows.
-            loadingCicle.SetActive(true);
-            listScoreParent.SetActive(false);
+            // With no tier D data the list still shows, since tiers A..C and the own row may hold
+            // rows.
+            loadingCicle.SetActive(false);
+            listScoreParent.SetActive(true);
         }
     }
 
@@ -698,15 +691,14 @@ public class LeadBoard : MonoBehaviour
             if (width > 128) width = 128;
             if (height > 128) height = 128;
             avatar.sprite = Sprite.Create(listAvatarPlayerA[index], new Rect(0, 0, width, height), new Vector2(0.0f, 0.0f));
-            // Row 0 also feeds the top banner, so a late image download can overwrite a banner set
-            // by another tier.
+            // Row 0 also feeds the top banner.
             if (index == 0) avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = avatar.sprite;
         }
         www.Dispose();
     }
 
     /// <summary>
-    /// Same as LoadAvatarPlayerA, for tier B rows.
+    /// Same as LoadAvatarPlayerA, for tier B rows, which leave the banner alone.
     /// </summary>
     IEnumerator LoadAvatarPlayerB(string url, int index, Image avatar)
     {
@@ -720,13 +712,12 @@ public class LeadBoard : MonoBehaviour
             if (width > 128) width = 128;
             if (height > 128) height = 128;
             avatar.sprite = Sprite.Create(listAvatarPlayerB[index], new Rect(0, 0, width, height), new Vector2(0.0f, 0.0f));
-            if (index == 0) avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = avatar.sprite;
         }
         www.Dispose();
     }
 
     /// <summary>
-    /// Same as LoadAvatarPlayerA, for tier C rows.
+    /// Same as LoadAvatarPlayerA, for tier C rows, which leave the banner alone.
     /// </summary>
     IEnumerator LoadAvatarPlayerC(string url, int index, Image avatar)
     {
@@ -740,13 +731,12 @@ public class LeadBoard : MonoBehaviour
             if (width > 128) width = 128;
             if (height > 128) height = 128;
             avatar.sprite = Sprite.Create(listAvatarPlayerC[index], new Rect(0, 0, width, height), new Vector2(0.0f, 0.0f));
-            if (index == 0) avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = avatar.sprite;
         }
         www.Dispose();
     }
 
     /// <summary>
-    /// Same as LoadAvatarPlayerA, for tier D rows.
+    /// Same as LoadAvatarPlayerA, for tier D rows, which leave the banner alone.
     /// </summary>
     IEnumerator LoadAvatarPlayerD(string url, int index, Image avatar)
     {
@@ -760,7 +750,6 @@ public class LeadBoard : MonoBehaviour
             if (width > 128) width = 128;
             if (height > 128) height = 128;
             avatar.sprite = Sprite.Create(listAvatarPlayerD[index], new Rect(0, 0, width, height), new Vector2(0.0f, 0.0f));
-            if (index == 0) avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = avatar.sprite;
         }
         www.Dispose();
     }
@@ -819,14 +808,15 @@ public class LeadBoard : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves edit mode without writing PlayerPrefs. Avatar choices made in Modules during editing
-    /// are not undone here.
+    /// Leaves edit mode without writing PlayerPrefs, and puts the saved avatar choice back in Modules.
     /// </summary>
     public void ButtonExitClick()
     {
         if(!editing) return;
         editing = false;
         selectAvatar.GetComponent<Animator>().Play("ContainInfoHide");
+        Modules.indexAvatar = PlayerPrefs.GetInt("IndexAvatar", 1);
+        Modules.useMyAvatar = PlayerPrefs.GetInt("UseMyImage", 0);
         if(myInput.text == "") myInput.text = myName.text;
         butSave.SetActive(false);
         butExit.SetActive(false);

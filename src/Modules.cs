@@ -242,6 +242,18 @@ public class Modules : MonoBehaviour
                 indexBadge = i;
             }
         }
+        // As with the cocktails, the first call only records the tier; a later change shows
+        // myBadge.
+        if (firstTimeBadge)
+        {
+            oldIndexBadge = indexBadge;
+            firstTimeBadge = false;
+        }
+        if (indexBadge != oldIndexBadge)
+        {
+            oldIndexBadge = indexBadge;
+            myBadge.SetActive(true);
+        }
     }
 
     /// <summary>
