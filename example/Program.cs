@@ -69,9 +69,10 @@ public static class Program
     static T Part<T>(string name) where T : Component
     {
         GameObject found = name == null ? null : GameObject.Find(name);
+        T part = found == null ? null : found.GetComponent<T>();
         if (found == null) Console.WriteLine("No object named " + name + " is shown");
-        else if (found.GetComponent<T>() == null) Console.WriteLine(name + " has no " + typeof(T).Name);
-        return found == null ? null : found.GetComponent<T>();
+        else if (part == null) Console.WriteLine(name + " has no " + typeof(T).Name);
+        return part;
     }
 
     // One line an active object: its text, picture (sprite name or size, fill), animation state,

@@ -144,8 +144,9 @@ public static class Scene
         special.AddComponent<CanvasGroup>();
         special.AddComponent<Button>();
         GameObject loadingBox = Make("LoadingBox", scene);
-        Make<TextLoading>("LoadingText", loadingBox).containBox = loadingBox;
-        loadingBox.transform.GetChild(0).gameObject.AddComponent<Text>();
+        var loading = Make<TextLoading>("LoadingText", loadingBox);
+        loading.containBox = loadingBox;
+        loading.gameObject.AddComponent<Text>();
         var notice = Make<AutoDeactive>("Notice", scene);
         notice.textShow = Label("NoticeText", notice.gameObject, "Welcome back!");
 

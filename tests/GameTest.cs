@@ -39,6 +39,12 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("DEVICE_ID", "me");
         Environment.SetEnvironmentVariable("PLAYER_PREFS", Path.Combine(Path.GetTempPath(), "prefs-tests.txt"));
         PlayerPrefs.DeleteAll();
+        PutBackModules();
+    }
+
+    // Modules' statics as at launch, the links pointed at GAME_SERVER.
+    static void PutBackModules()
+    {
         foreach (var (name, value) in launch.Concat(new Dictionary<string, object>
         {
             ["firstTime"] = true, ["firstTimeBadge"] = true, ["endProcess"] = false, ["countPlayWow"] = 0, ["typeReward"] = 0,
@@ -60,6 +66,7 @@ public abstract class GameTest : IDisposable
         if (scene != null) UnityEngine.Object.Destroy(scene);
         Host.Frame();
         server.Close();
+        PutBackModules();
     }
 
     protected static void Do(params string[] commands)

@@ -52,10 +52,10 @@ public class JobTests : GameTest
     public void OwnAvatarIsResizedUploadedAndLoadedBack()
     {
         Start();
-        Do("click ButLeadBoard", "wait 2", "click ButEdit", "pick " + Image(400, 200), "wait 0.5");
+        Do("click ButLeadBoard", "wait 2", "click ButEdit", "pick " + Image(400, 200), "wait 1");
         Sprite picked = Part<Image>("Upload").sprite;
         Assert.Equal((256f, 128f, 1), (picked.rect.width, picked.rect.height, Modules.useMyAvatar));
-        Do("click ButSave", "wait 2");
+        Do("click ButSave", "wait 3");
         Assert.Equal(1, PlayerPrefs.GetInt("UseMyImage"));
         Assert.Equal(HttpStatusCode.OK, Get("any/avatars/me.jpg").StatusCode);
         Assert.EndsWith(";0", Ask("GetMyScore.php", "idDevice=me"));

@@ -99,7 +99,7 @@ namespace UnityEngine
             if (was != activeInHierarchy) Host.Toggle(this, !was);
         }
 
-        // Calls the method on every script of this object, converting a typed string argument;
+        // Calls the public method on every script of this object, converting a typed string argument;
         // returns what the method returns.
         public object SendMessage(string methodName, object value = null)
         {
@@ -107,7 +107,7 @@ namespace UnityEngine
             bool received = false;
             foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToList())
             {
-                MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
                 if (method == null) continue;
                 received = true;
                 ParameterInfo[] parameters = method.GetParameters();
