@@ -132,7 +132,9 @@ public static class Scene
         xSpeed.myAni = menu;
         gm.barXSpeed = xSpeed.gameObject;
         Press(Make("ButWatchAd", scene), xSpeed.CallWatchAd);
-        Make<CoinScript>("Coins", scene).gameObject.AddComponent<Text>();
+        GameObject coins = Make<CoinScript>("Coins", scene).gameObject;
+        coins.AddComponent<Text>();
+        coins.AddComponent<TestCoin>();
         gm.boxShowVideo = Make("BoxShowVideo", scene);
         var shopCoinBox = Make<DeactiveMe>("ShopCoinBox", scene, false);
         Press(Make("ButCloseShop", shopCoinBox.gameObject), shopCoinBox.DeactiveMeNow);
