@@ -19,8 +19,9 @@ public class GameServer
 
     public static void Main(string[] args)
     {
-        Start(args.Length > 0 ? int.Parse(args[0]) : 5080);
-        Console.WriteLine("Game server on http://127.0.0.1:" + (args.Length > 0 ? args[0] : "5080") + "/GameServer/");
+        int port = args.Length > 0 ? int.Parse(args[0]) : 5080;
+        Start(port);
+        Console.WriteLine("Game server on http://127.0.0.1:" + port + "/GameServer/");
         Thread.Sleep(Timeout.Infinite);
     }
 
