@@ -136,6 +136,7 @@ public static class Scene
         coins.AddComponent<Text>();
         coins.AddComponent<TestCoin>();
         gm.boxShowVideo = Make("BoxShowVideo", scene);
+        Press(gm.boxShowVideo, () => Modules.typeReward = 1);
         var shopCoinBox = Make<DeactiveMe>("ShopCoinBox", scene, false);
         Press(Make("ButCloseShop", shopCoinBox.gameObject), shopCoinBox.DeactiveMeNow);
         var shopCoin = Make<CoinShopClick>("ButShopCoin", scene);
@@ -224,6 +225,7 @@ public static class Scene
         lives.maxLife = 3;
         Make<Animator>("Life", lives.gameObject);
         gm.boxFailed = Make("BoxFailed", level, false);
+        Press(gm.boxFailed, () => Modules.typeReward = 0);
         var speaker = Make<CheckAudioInCam>("Speaker", level);
         speaker.gameObject.AddComponent<SpriteRenderer>();
         speaker.myAudio = Sound(speaker.gameObject, "ambience");

@@ -213,8 +213,7 @@ public class GameRules : GameTest
     {
         PlayerPrefs.SetInt("Coins", 10);
         Start();
-        Modules.typeReward = 1;
-        Do("send Modules RewardVideo");
+        Do("click BoxShowVideo", "send Modules RewardVideo");
         Assert.Equal(("210", 210), (TextOf("Coins"), PlayerPrefs.GetInt("Coins")));
         Assert.False(Shown("BoxShowVideo"));
     }
