@@ -76,7 +76,7 @@ public static class Program
     }
 
     // One line an active object: its text, picture (sprite name or size, fill), animation state,
-    // playing sound and hidden sprite.
+    // playing sound, hidden sprite, and local position, z rotation and motor speed when not zero.
     static void Show(Transform shown, string indent)
     {
         if (!shown.gameObject.activeInHierarchy) return;
@@ -88,14 +88,21 @@ public static class Program
         Image image = shown.GetComponent<Image>();
         if (image != null)
             parts.Add("image " + (image.sprite == null ? "none" : image.sprite.name != "" ? image.sprite.name : image.sprite.rect.width + "x" + image.sprite.rect.height)
-                + (image.fillAmount < 1 ? " fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
+                + (image.fillAmount < 1 ? " fill " + Round(image.fillAmount) : ""));
         Animator animator = shown.GetComponent<Animator>();
         if (animator != null && animator.state != "") parts.Add("state " + animator.state);
         AudioSource audio = shown.GetComponent<AudioSource>();
         if (audio != null && audio.isPlaying) parts.Add("playing " + audio.clip?.name);
         SpriteRenderer sprite = shown.GetComponent<SpriteRenderer>();
         if (sprite != null && !sprite.enabled) parts.Add("sprite hidden");
+        Vector3 at = shown.localPosition;
+        if (at.x != 0 || at.y != 0 || at.z != 0) parts.Add("at (" + Round(at.x) + ", " + Round(at.y) + ", " + Round(at.z) + ")");
+        if (shown.localEulerAngles.z != 0) parts.Add("turned " + Round(shown.localEulerAngles.z));
+        HingeJoint2D hinge = shown.GetComponent<HingeJoint2D>();
+        if (hinge != null && hinge.motor.motorSpeed != 0) parts.Add("motor " + Round(hinge.motor.motorSpeed));
         Console.WriteLine(indent + shown.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : ""));
         foreach (Transform child in shown) Show(child, indent + "  ");
     }
+
+    static string Round(float value) => value.ToString("0.00", CultureInfo.InvariantCulture);
 }
