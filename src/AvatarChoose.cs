@@ -113,6 +113,7 @@ IEnumerator LoadImage(string path){
 
 		nTex.Apply();
 		RenderTexture.active = null;
+		RenderTexture.ReleaseTemporary(rt);
 		return nTex;
 	}
 	/// <summary>

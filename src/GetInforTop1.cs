@@ -40,7 +40,7 @@ public class GetInforTop1 : MonoBehaviour {
 	}
 	/// <summary>
 	/// Asks for only the top entry and waits about Modules.maxTime at most, polling every
-	/// requestTime seconds.
+	/// requestTime seconds; a reply still pending then reads empty.
 	/// </summary>
 	IEnumerator GetScore(){
 		WWWForm form = new WWWForm();
@@ -53,7 +53,7 @@ public class GetInforTop1 : MonoBehaviour {
 			runTime+=Modules.requestTime;
 			yield return new WaitForSeconds(Modules.requestTime);
 		}
-		yield return _resuilt;
+		if(_resuilt.isDone) yield return _resuilt;
 		
 		if(_resuilt.text!="null"&&_resuilt.text!="")
 		{
@@ -79,6 +79,7 @@ public class GetInforTop1 : MonoBehaviour {
 		else{
 			
 		}
+		_resuilt.Dispose();
 	}
 	IEnumerator LoadTopAvatar(string url){
 		
@@ -86,18 +87,18 @@ public class GetInforTop1 : MonoBehaviour {
 		
 		while ((!www.isDone)&&string.IsNullOrEmpty(www.error)) yield return new WaitForSeconds(0.1f);
 			
-		if(string.IsNullOrEmpty(www.error)&&url!="Null"&&www.texture!=null)
+		if(string.IsNullOrEmpty(www.error)&&url!="Null"&&www.texture is Texture2D texture)
 		{	
 			
-			int width= www.texture.width;
-			int height=www.texture.height;
+			int width= texture.width;
+			int height=texture.height;
 			// The sprite rect is clamped to 128x128 from the lower-left corner, so larger images
 			// are cropped, not scaled.
 			if(width>128)
 				width=128;
 			if(height>128)
 				height=128;
-			avatarTop.sprite = Sprite.Create(www.texture, new Rect(0,0,width,height),new Vector2(0,0));
+			avatarTop.sprite = Sprite.Create(texture, new Rect(0,0,width,height),new Vector2(0,0));
 		}
 		
 		www.Dispose();

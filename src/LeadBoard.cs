@@ -129,7 +129,8 @@ public class LeadBoard : MonoBehaviour
         WWW _resuilt = new WWW(Modules.linkGetScores, form);
 
         // runTime counts polling steps rather than real time. After about maxTime / requestTime
-        // waits the loop stops, but the following yield still waits on the request itself.
+        // waits the loop stops, and a request still pending then is not waited for: its text
+        // reads empty.
         float runTime = 0;
 
         while (!_resuilt.isDone && runTime < Modules.maxTime)
@@ -137,7 +138,7 @@ public class LeadBoard : MonoBehaviour
             runTime += Modules.requestTime;
             yield return new WaitForSeconds(Modules.requestTime);
         }
-        yield return _resuilt;
+        if (_resuilt.isDone) yield return _resuilt;
         // Child 1 is the row template and child 0 is left untouched. The template is hidden first,
         // so an empty or "null" reply leaves the tier showing no rows.
         listScoreA.transform.GetChild(1).gameObject.SetActive(false);
@@ -238,6 +239,7 @@ public class LeadBoard : MonoBehaviour
         {
             //Nothing
         }
+        _resuilt.Dispose();
     }
 
     /// <summary>
@@ -259,7 +261,7 @@ public class LeadBoard : MonoBehaviour
             runTime += Modules.requestTime;
             yield return new WaitForSeconds(Modules.requestTime);
         }
-        yield return _resuilt;
+        if (_resuilt.isDone) yield return _resuilt;
         // The template is hidden before parsing, so an empty reply leaves this tier with no rows.
         listScoreB.transform.GetChild(1).gameObject.SetActive(false);
         if (_resuilt.text.ToString() != "null" && _resuilt.text.ToString() != "")
@@ -345,6 +347,7 @@ public class LeadBoard : MonoBehaviour
             //Nothing
 
         }
+        _resuilt.Dispose();
     }
 
     /// <summary>
@@ -366,7 +369,7 @@ public class LeadBoard : MonoBehaviour
             runTime += Modules.requestTime;
             yield return new WaitForSeconds(Modules.requestTime);
         }
-        yield return _resuilt;
+        if (_resuilt.isDone) yield return _resuilt;
         // The template is hidden before parsing, so an empty reply leaves this tier with no rows.
         listScoreC.transform.GetChild(1).gameObject.SetActive(false);
         if (_resuilt.text.ToString() != "null" && _resuilt.text.ToString() != "")
@@ -448,6 +451,7 @@ public class LeadBoard : MonoBehaviour
             //Nothing
 
         }
+        _resuilt.Dispose();
     }
 
     /// <summary>
@@ -471,7 +475,7 @@ public class LeadBoard : MonoBehaviour
             runTime += Modules.requestTime;
             yield return new WaitForSeconds(Modules.requestTime);
         }
-        yield return _resuilt;
+        if (_resuilt.isDone) yield return _resuilt;
         listScoreD.transform.GetChild(1).gameObject.SetActive(false);
         if (_resuilt.text.ToString() != "null" && _resuilt.text.ToString() != "")
         {
@@ -558,6 +562,7 @@ public class LeadBoard : MonoBehaviour
             loadingCicle.SetActive(false);
             listScoreParent.SetActive(true);
         }
+        _resuilt.Dispose();
     }
 
     /// <summary>
@@ -579,7 +584,7 @@ public class LeadBoard : MonoBehaviour
             runTime += Modules.requestTime;
             yield return new WaitForSeconds(Modules.requestTime);
         }
-        yield return _resuilt;
+        if (_resuilt.isDone) yield return _resuilt;
         
         if (_resuilt.text.ToString() != "null" && _resuilt.text.ToString() != "")
         {
@@ -647,6 +652,7 @@ public class LeadBoard : MonoBehaviour
         {
             //Nothing
         }
+        _resuilt.Dispose();
     }
 
     /// <summary>
@@ -657,16 +663,16 @@ public class LeadBoard : MonoBehaviour
     {
         WWW www = new WWW(url); //linkget + idDevice path
         while (!www.isDone && string.IsNullOrEmpty(www.error)) yield return new WaitForSeconds(0.1f);
-        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (www.texture != null))
+        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (www.texture is Texture2D texture))
         {
-            int width = www.texture.width;
-            int height = www.texture.height;
+            int width = texture.width;
+            int height = texture.height;
             // The sprite rect starts at the bottom-left corner and is capped at 128 per side. For
             // example, a 300x200 image shows its lower-left 128x128 area, and a 64x90 image shows
             // whole.
             if(width > 128) width = 128;
             if(height > 128) height = 128;
-            myAvatar.sprite = Sprite.Create(www.texture, new Rect(0.0f, 0.0f, width, height), new Vector2(0.0f, 0.0f));
+            myAvatar.sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, width, height), new Vector2(0.0f, 0.0f));
             gm.mineRankBar.GetComponent<MineRankController>().myAvatar.sprite = myAvatar.sprite;
         }
         www.Dispose();
@@ -674,18 +680,18 @@ public class LeadBoard : MonoBehaviour
 
     /// <summary>
     /// Fills one row's avatar after download. index is the row number, matching the placeholder
-    /// added while building the row. The avatar null check covers the row Image having been
-    /// destroyed by a later refresh.
+    /// added while building the row. An image whose rows a later refresh has rebuilt, in a new
+    /// list, is dropped; the avatar null check covers the row Image having been destroyed.
     /// </summary>
     IEnumerator LoadAvatarPlayerA(string url, int index, Image avatar)
     {
+        List<Texture2D> listLoading = listAvatarPlayerA;
         WWW www = new WWW(url);
         while (!www.isDone && string.IsNullOrEmpty(www.error)) yield return new WaitForSeconds(0.1f);
-        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (www.texture != null) && (avatar != null))
+        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (listLoading == listAvatarPlayerA) && (www.texture is Texture2D texture) && (avatar != null))
         {
-            // The texture is kept in the tier list at the row index. If a refresh has replaced the
-            // list with a shorter one, this index may not exist.
-            listAvatarPlayerA[index] = www.texture;
+            // The texture is kept in the tier list at the row index, which the list still holds.
+            listAvatarPlayerA[index] = texture;
             int width = listAvatarPlayerA[index].width;
             int height = listAvatarPlayerA[index].height;
             if (width > 128) width = 128;
@@ -702,11 +708,12 @@ public class LeadBoard : MonoBehaviour
     /// </summary>
     IEnumerator LoadAvatarPlayerB(string url, int index, Image avatar)
     {
+        List<Texture2D> listLoading = listAvatarPlayerB;
         WWW www = new WWW(url);
         while (!www.isDone && string.IsNullOrEmpty(www.error)) yield return new WaitForSeconds(0.1f);
-        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (www.texture != null) && (avatar != null))
+        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (listLoading == listAvatarPlayerB) && (www.texture is Texture2D texture) && (avatar != null))
         {
-            listAvatarPlayerB[index] = www.texture;
+            listAvatarPlayerB[index] = texture;
             int width = listAvatarPlayerB[index].width;
             int height = listAvatarPlayerB[index].height;
             if (width > 128) width = 128;
@@ -721,11 +728,12 @@ public class LeadBoard : MonoBehaviour
     /// </summary>
     IEnumerator LoadAvatarPlayerC(string url, int index, Image avatar)
     {
+        List<Texture2D> listLoading = listAvatarPlayerC;
         WWW www = new WWW(url);
         while (!www.isDone && string.IsNullOrEmpty(www.error)) yield return new WaitForSeconds(0.1f);
-        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (www.texture != null) && (avatar != null))
+        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (listLoading == listAvatarPlayerC) && (www.texture is Texture2D texture) && (avatar != null))
         {
-            listAvatarPlayerC[index] = www.texture;
+            listAvatarPlayerC[index] = texture;
             int width = listAvatarPlayerC[index].width;
             int height = listAvatarPlayerC[index].height;
             if (width > 128) width = 128;
@@ -740,11 +748,12 @@ public class LeadBoard : MonoBehaviour
     /// </summary>
     IEnumerator LoadAvatarPlayerD(string url, int index, Image avatar)
     {
+        List<Texture2D> listLoading = listAvatarPlayerD;
         WWW www = new WWW(url);
         while (!www.isDone && string.IsNullOrEmpty(www.error)) yield return new WaitForSeconds(0.1f);
-        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (www.texture != null) && (avatar != null))
+        if ((string.IsNullOrEmpty(www.error)) && (url != "Null") && (listLoading == listAvatarPlayerD) && (www.texture is Texture2D texture) && (avatar != null))
         {
-            listAvatarPlayerD[index] = www.texture;
+            listAvatarPlayerD[index] = texture;
             int width = listAvatarPlayerD[index].width;
             int height = listAvatarPlayerD[index].height;
             if (width > 128) width = 128;

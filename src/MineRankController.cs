@@ -48,14 +48,14 @@ public class MineRankController : MonoBehaviour
         WWW _resuilt = new WWW(Modules.linkGetMyScore, form);
         float runTime = 0f;
         // Polls every requestTime seconds for up to maxTime; with 0.1 and 10 that is at most about
-        // 100 checks.
+        // 100 checks. A reply still pending then reads empty.
         while (_resuilt.isDone == false && runTime < Modules.maxTime)
         {
             runTime += Modules.requestTime;
             yield return new WaitForSeconds(Modules.requestTime);
         }
 
-        yield return _resuilt;
+        if (_resuilt.isDone) yield return _resuilt;
 
         if (_resuilt.text != "null" && _resuilt.text != "")
         {
@@ -87,6 +87,7 @@ public class MineRankController : MonoBehaviour
                 }
             }
         }
+        _resuilt.Dispose();
     }
 
     private IEnumerator LoadMyAvatar(string url)
@@ -95,15 +96,15 @@ public class MineRankController : MonoBehaviour
         var www = new WWW(url);
         // Wait for download to complete
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return new WaitForSeconds(0.1f); }
-        if (string.IsNullOrEmpty(www.error) && url != "Null" && www.texture != null)
+        if (string.IsNullOrEmpty(www.error) && url != "Null" && www.texture is Texture2D texture)
         {
-            int width = www.texture.width;
-            int height = www.texture.height;
+            int width = texture.width;
+            int height = texture.height;
             // Crops to at most the lower-left 128x128, so a 300x200 image gives a 128x128 sprite
             // and a 64x64 one stays whole.
             if (width > 128) width = 128;
             if (height > 128) height = 128;
-            myAvatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, width, height), new Vector2(0f, 0f));
+            myAvatar.sprite = Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0f, 0f));
         }
         www.Dispose();
     }

@@ -317,8 +317,8 @@ public class Modules : MonoBehaviour
             yield return new WaitForSeconds(requestTime);
         }
 
-        // After the bounded poll, yielding the request still waits until it completes.
-        yield return _resuilt;
+        // After the bounded poll, a request still pending is not waited for: its text reads empty.
+        if (_resuilt.isDone) yield return _resuilt;
 
         bool statusPost;
 
@@ -330,6 +330,7 @@ public class Modules : MonoBehaviour
         {
             statusPost = false;
         }
+        _resuilt.Dispose();
 
         CallBack(statusPost);
     }
@@ -349,6 +350,7 @@ public class Modules : MonoBehaviour
 
         var www = new WWW(linkPostAvatar, form);
         while (!www.isDone) { yield return new WaitForSeconds(0.1f); }
+        www.Dispose();
     }
 
     /// <summary>

@@ -105,6 +105,9 @@ namespace UnityEngine
             texture.Resize(width, height);
             return texture;
         }
+
+        // GetTemporary makes a new one each time, so releasing only drops its pixels.
+        public static void ReleaseTemporary(RenderTexture temp) => temp.pixels = null;
     }
 
     public static class Graphics
